@@ -68,7 +68,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void MuteSFX(bool mute)
     {
-        float volume = mute ? 0 : -70;
+        float volume = mute ? 0 : -80;
         sfx.SetFloat("SFXVolume", volume);
         PlayerPrefs.SetFloat("SFXVolume", volume);
     }
@@ -78,7 +78,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void MuteMusic(bool mute)
     {
-        float volume = mute ? 0 : -70;
+        float volume = mute ? 0 : -80;
         sfx.SetFloat("MusicVolume", volume);
         PlayerPrefs.SetFloat("MusicVolume", volume);
     }
