@@ -33,8 +33,9 @@ public static class Example
     static GameObject Enemy<T>(string name, Color color, GameObject counter) where T : Decoy, new()
     {
         GameObject enemy = Engine.Prefab(name);
-        enemy.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-        enemy.GetComponent<MeshRenderer>().sharedMaterial.SetColor("Color_C84FE271", color);
+        Material material = new Material();
+        material.SetColor("Color_C84FE271", color);
+        enemy.AddComponent<MeshRenderer>().sharedMaterial = material;
         enemy.AddComponent<Animation>();
         enemy.AddComponent<Collider>();
         T script = enemy.AddComponent<T>();
@@ -96,8 +97,9 @@ public static class Example
             {
                 GameObject node = Make("Node", bits, -2.4f + 1.2f * i, -2.4f + 1.2f * j);
                 node.AddComponent<SpriteRenderer>().color = new Color(0, 1, 0);
-                Engine.Set(node.AddComponent<DataIntegrity>(), "maxHealth", 10f);
-                Engine.Set(node.GetComponent<DataIntegrity>(), "lowHealthColor", new Color(1, 0, 0));
+                DataIntegrity integrityOfNode = node.AddComponent<DataIntegrity>();
+                Engine.Set(integrityOfNode, "maxHealth", 10f);
+                Engine.Set(integrityOfNode, "lowHealthColor", new Color(1, 0, 0));
                 Nodes[i * Size + j] = node;
             }
         GameManager manager = new GameObject("GameManager").AddComponent<GameManager>();
