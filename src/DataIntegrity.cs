@@ -22,7 +22,7 @@ public class DataIntegrity : MonoBehaviour
         shade = image.color;
     }
 
-    public float getmHealth()
+    public float GetMaxHealth()
     {
         return maxHealth;
     }

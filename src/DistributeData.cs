@@ -46,7 +46,7 @@ public class DistributeData : MonoBehaviour
         this.attackInterval = attackInterval;
 
         InitializeData();
-        integrity.value = (size*size*(dataBits[0,0].getmHealth())) - 100;
+        integrity.value = (size*size*(dataBits[0,0].GetMaxHealth())) - 100;
         InitializeAttack();
 
         Invoke("StartAttack", 2);
