@@ -80,11 +80,11 @@ public class Decoy : MonoBehaviour
         }
     }
 
-    private IEnumerator Blink(float color)
+    private IEnumerator Blink(float shadePercent)
     {
         image.SetColor("Color_C84FE271", lowHealthColor);
         yield return new WaitForSeconds(0.1f);
-        image.SetColor("Color_C84FE271", Color.Lerp(trueColor, lowHealthColor, color));
+        image.SetColor("Color_C84FE271", Color.Lerp(trueColor, lowHealthColor, shadePercent));
         if (frozen)
         {
             image.SetColor("Color_C84FE271", frozenColor);
