@@ -95,8 +95,7 @@ public class Decoy : MonoBehaviour
     {
         if (!frozen)
         {
-            GameObject temp = Instantiate(counter, transform.position, Quaternion.identity, null);
-            temp.GetComponent<TargetPlayer>().ExecuteCommand(player, canAim, manager);
+            Instantiate(counter, transform.position, Quaternion.identity, null).GetComponent<TargetPlayer>().ExecuteCommand(player, canAim, manager);
         }
         manager.playerEarnedXp(DecoyAttributes.xP);
     }
