@@ -60,7 +60,7 @@ public class Decoy : MonoBehaviour
             anim.Play("FadeIn");
             blowUp.SetActive(false);
             image.SetColor("Color_C84FE271", trueColor);
-            canAim = VirusAttributes.currentLevel < 10 ? false : true;
+            canAim = VirusAttributes.currentLevel >= 10;
         }
         health = DecoyAttributes.maxHealth;
     }
