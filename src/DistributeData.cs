@@ -140,7 +140,7 @@ public class DistributeData : MonoBehaviour
         {
             for (int y = -1; y < 2; y++)
             {
-                if (i + x < size && j + y < size && i + x >= 0 && j + y >= 0 && x != 0 && y != 0 && dataBits[i + x, j + y].gameObject.activeSelf && !viruses[i + x, j + y].activeSelf)
+                if (i + x < size && j + y < size && i + x >= 0 && j + y >= 0 && (x != 0 || y != 0) && dataBits[i + x, j + y].gameObject.activeSelf && !viruses[i + x, j + y].activeSelf)
                 {
                     viruses[i + x, j + y].SetActive(true);
                     virusesActive++;
@@ -156,7 +156,7 @@ public class DistributeData : MonoBehaviour
         {
             for (int y = -1; y < 2; y++)
             {
-                if (i + x < size && j + y < size && i + x >= 0 && j + y >= 0 && x != 0 && y != 0 && dataBits[i + x, j + y].gameObject.activeSelf && !viruses[i + x, j + y].activeSelf && !decoys[i + x, j + y].activeSelf)
+                if (i + x < size && j + y < size && i + x >= 0 && j + y >= 0 && (x != 0 || y != 0) && dataBits[i + x, j + y].gameObject.activeSelf && !viruses[i + x, j + y].activeSelf && !decoys[i + x, j + y].activeSelf)
                 {
                     decoys[i + x, j + y].SetActive(true);
                     virusesActive++;
@@ -176,7 +176,7 @@ public class DistributeData : MonoBehaviour
             {
                 if (virusesActive <= attackStrength && virusesActive <= activeNodes)
                 {
-                    int random = Random.Range(0, activeNodes);
+                    int random = Random.Range(0, activeNodes + 1);
                     Vector2 current = activeNodesList[random];
                     x = (int)(current.x);
                     y = (int)(current.y);

@@ -56,13 +56,13 @@ public class GameTests
     }
 
     [Fact]
-    public void WaveSendsAnEnemyOnATakenCellToAFreeDiagonalNeighbour()
+    public void WaveSendsAnEnemyOnATakenCellToAFreeNeighbour()
     {
         FirstFrame();
-        Engine.Set(data, "activeNodes", 1); // only cell (0, 0) can be drawn
+        Engine.Set(data, "activeNodes", 1); // only cells (0, 0) and (0, 1) can be drawn
         Engine.Run(3);
         Assert.True(Enemy("viruses", 0, 0).activeSelf || Enemy("decoys", 0, 0).activeSelf);
-        Assert.True(Enemy("viruses", 1, 1).activeSelf || Enemy("decoys", 1, 1).activeSelf);
+        Assert.True(Enemy("viruses", 0, 1).activeSelf || Enemy("decoys", 0, 1).activeSelf);
         Assert.Equal(2, Shown<Decoy>());
         Assert.Equal(2, DistributeData.virusesActive);
     }
