@@ -20,7 +20,7 @@ public class Destructable : MonoBehaviour
 
     public void TakeDamage(int damage)
     {
-        health--;
+        health -= damage;
         if (health <= 0)
         {
             gameObject.SetActive(false);

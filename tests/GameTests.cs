@@ -308,12 +308,12 @@ public class GameTests
     }
 
     [Fact]
-    public void DestructableLosesOnePointAHitAndIsFullWhenShownAgain()
+    public void DestructableLosesTheDamageAHitAndIsFullWhenShownAgain()
     {
         GameObject block = new GameObject("Block");
         block.transform.position = new Vector3(0, -3.5f, 0);
         block.AddComponent<Collider>();
-        Engine.Set(block.AddComponent<Destructable>(), "maxHealth", 2);
+        Engine.Set(block.AddComponent<Destructable>(), "maxHealth", 15); // two hits of 10
         FirstFrame();
         DistributeData.virusesActive = 1;
         Engine.Run(0.4f);
